@@ -1,0 +1,27 @@
+using Ixdalin.MapView.Api.Hubs;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Ixdalin.MapView.Api.Configuration
+{
+    internal static class ConfigureSignalR
+    {
+        public static IServiceCollection AddSignalRForMapView(this IServiceCollection services)
+        {
+            services.AddSignalR();
+            return services;
+        }
+
+        public static IApplicationBuilder UseSignalRCoreForMapView(this IApplicationBuilder app)
+        {
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.MapHub<AccessEventsHub>("/eventstream");
+                endpoints.MapHub<StateHub>("/statestream");
+                endpoints.MapHub<MapHub>("/mapstream");
+            });
+
+            return app;
+        }
+    }
+}

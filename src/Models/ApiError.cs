@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Ixdalin.Ace.Hosting.Annotations;
+
+namespace Ixdalin.MapView.Api.Models
+{
+  /// <summary>
+  /// Error details carried inside a failed ApiResponse.
+  /// </summary>
+  public class ApiError
+  {
+    public string Message { get; set; }
+    [Required]
+    public int Code { get; set; }
+    public Exception Exception { get; set; }
+  }
+}

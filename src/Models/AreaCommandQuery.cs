@@ -1,0 +1,16 @@
+using Ixdalin.Ace.Hosting.Annotations;
+using System.ComponentModel.DataAnnotations;
+
+namespace Ixdalin.MapView.Api.Models
+{
+  /// <summary>
+  /// Both ids are required to pick the area.
+  /// </summary>
+  public class AreaCommandQuery
+  {
+    [Required]
+    public string DomainId { get; set; }
+    [Required]
+    public string AreaId { get; set; }
+  }
+}

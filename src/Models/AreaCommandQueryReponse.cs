@@ -1,0 +1,12 @@
+using Ixdalin.Ace.Hosting.Annotations;
+
+namespace Ixdalin.MapView.Api.Models
+{
+  /// <summary>
+  /// Same shape as the device command response.
+  /// </summary>
+  public class AreaCommandQueryReponse : DeviceCommandQueryReponse
+  {
+    
+  }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Ixdalin.Ace.Hosting.Annotations;
+
+namespace Ixdalin.MapView.Api.Models
+{
+  public class AuthorizationQueryResponse
+  {
+    /// <summary>
+    /// Results default to an empty list, never null.
+    /// </summary>
+    public IReadOnlyList<CustomClaim> Results { get; set; } = new List<CustomClaim>();
+  }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Ixdalin.Ace.Hosting.Annotations;
+
+namespace Ixdalin.MapView.Api.Models
+{
+  /// <summary>
+  /// A command context that applies to several devices at once.
+  /// </summary>
+  public class BulkCommandContext : CommandContext
+  {
+    public IEnumerable<string> DeviceIds { get; set; }
+  }
+}
