@@ -1,3 +1,4 @@
+using Autofac;
 using Ixdalin.Ace.Core.Authentication;
 using Ixdalin.Ace.Hosting.Authentication;
 using Ixdalin.Ace.Hosting.Configuration;

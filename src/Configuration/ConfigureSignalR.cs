@@ -8,7 +8,7 @@ namespace Ixdalin.MapView.Api.Configuration
     {
         public static IServiceCollection AddSignalRForMapView(this IServiceCollection services)
         {
-            services.AddSignalR();
+            services.AddSignalR().AddNewtonsoftJsonProtocol();
             return services;
         }
 

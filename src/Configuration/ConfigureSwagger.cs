@@ -95,7 +95,7 @@ namespace Ixdalin.MapView.Api.Configuration
                     options.SchemaFilter<AutoRestReverseAllOfPropertiesFilter>();
                     options.ParameterFilter<AutoRestParameterFilter>();
 
-                    options.EnableAnnotations(false);
+                    options.EnableAnnotations(false, false);
                 });
 
             return services;

@@ -28,7 +28,7 @@ namespace Ixdalin.MapView.Api.Configuration
             options.ApiVersionSelector = new LowestImplementedApiVersionSelector(options);
         }
 
-        public static void Configure(IServiceCollection services)
+        public static void AddVersioningForMapView(this IServiceCollection services)
         {
             // With "'v'VVV", version 1.0 gets the group name "v1".
             services.AddVersionedApiExplorer(options =>

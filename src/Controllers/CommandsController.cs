@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
+using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Swashbuckle.AspNetCore.Annotations;
+using DeviceType = Ixdalin.MapView.Api.Models.DeviceType;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
 using System.ComponentModel.DataAnnotations;
+using SceneImageInfo = Ixdalin.MapView.Api.Models.SceneImageInfo;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
 using System.ComponentModel.DataAnnotations;
+using SceneNodeInfo = Ixdalin.MapView.Api.Models.SceneNodeInfo;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
+using SceneInfo = Ixdalin.MapView.Api.Models.SceneInfo;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

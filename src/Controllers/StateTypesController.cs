@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
+using StateType = Ixdalin.MapView.Api.Models.StateType;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

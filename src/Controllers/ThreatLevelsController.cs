@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using Swashbuckle.AspNetCore.Annotations;
+using ThreatLevel = Ixdalin.MapView.Api.Models.ThreatLevel;
 
 namespace Ixdalin.MapView.Api.Controllers
 {

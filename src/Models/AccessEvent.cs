@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Ixdalin.Ace.Hosting.Annotations;
 using Newtonsoft.Json;
 
 namespace Ixdalin.MapView.Api.Models

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Ixdalin.Ace.Hosting.Annotations;
 
 namespace Ixdalin.MapView.Api.Models
 {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Ixdalin.Ace.Hosting.Annotations;
 
 namespace Ixdalin.MapView.Api.Models
 {

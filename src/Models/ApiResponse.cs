@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Net;
-using Ixdalin.Ace.Hosting.Annotations;
 using Microsoft.AspNetCore.WebUtilities;
 
 namespace Ixdalin.MapView.Api.Models

@@ -1,4 +1,3 @@
-using Ixdalin.Ace.Hosting.Annotations;
 using System.ComponentModel.DataAnnotations;
 
 namespace Ixdalin.MapView.Api.Models

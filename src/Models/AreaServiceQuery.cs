@@ -1,4 +1,3 @@
-using Ixdalin.Ace.Hosting.Annotations;
 
 namespace Ixdalin.MapView.Api.Models
 {

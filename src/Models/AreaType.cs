@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using Ixdalin.Ace.Hosting.Annotations;
 
 namespace Ixdalin.MapView.Api.Models
 {

@@ -10,6 +10,7 @@ using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Contracts.RequestResponse;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.EventTypes;
 using Microsoft.Extensions.Logging;
+using EventType = Ixdalin.MapView.Api.Models.EventType;
 
 namespace Ixdalin.MapView.Api.Application.Services.AccessEvents
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using AreaType = Ixdalin.MapView.Api.Models.AreaType;
 
 
 namespace Ixdalin.MapView.Api.Application.Services.AreaTypes

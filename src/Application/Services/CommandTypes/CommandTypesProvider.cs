@@ -10,6 +10,7 @@ using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.CommandTypes;
 using MassTransit;
 using Microsoft.Extensions.Logging;
+using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 
 namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
 {

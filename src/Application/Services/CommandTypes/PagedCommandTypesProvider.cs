@@ -7,6 +7,7 @@ using Ixdalin.MapView.Api.Application.Services.Domains;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Microsoft.Extensions.Logging;
+using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 
 namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
 {
@@ -71,6 +72,9 @@ namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
 
                 // Filter out the active domains starting with the domainKey until the last accessible domain.
                 domains = _domainsServiceAdapter.GetAllNextActiveDomains(domainCursor.Domain).ToList();
+                // Move the execution service on to the cursor's domain, so CurrentDomain follows the loop.
+                while (_domainsServiceAdapter.CurrentDomain != null && _domainsServiceAdapter.CurrentDomain != domainCursor.Domain)
+                    _domainsServiceAdapter.IncrementDomain();
             }
 
             // The page is closed only when the collected count equals the requested limit exactly.

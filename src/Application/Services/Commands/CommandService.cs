@@ -8,6 +8,7 @@ using Ixdalin.MessageBroker.Contracts.RequestResponse.Commands;
 using MassTransit;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
+using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 
 namespace Ixdalin.MapView.Api.Application.Services.Commands
 {

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 
 
 namespace Ixdalin.MapView.Api.Application.Services.Commands

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using DeviceType = Ixdalin.MapView.Api.Models.DeviceType;
 
 
 namespace Ixdalin.MapView.Api.Application.Services.DeviceTypes

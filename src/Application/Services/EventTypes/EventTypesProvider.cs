@@ -11,6 +11,7 @@ using Ixdalin.MessageBroker.Contracts.RequestResponse;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.EventTypes;
 using MassTransit;
 using Microsoft.Extensions.Logging;
+using EventType = Ixdalin.MapView.Api.Models.EventType;
 
 namespace Ixdalin.MapView.Api.Application.Services.EventTypes
 {

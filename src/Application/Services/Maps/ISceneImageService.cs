@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using SceneImageInfo = Ixdalin.MapView.Api.Models.SceneImageInfo;
 
 namespace Ixdalin.MapView.Api.Application.Services.Maps
 {

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using SceneNodeInfo = Ixdalin.MapView.Api.Models.SceneNodeInfo;
 
 namespace Ixdalin.MapView.Api.Application.Services.Maps
 {

@@ -8,6 +8,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using SceneImageInfo = Ixdalin.MapView.Api.Models.SceneImageInfo;
 
 
 namespace Ixdalin.MapView.Api.Application.Services.Maps

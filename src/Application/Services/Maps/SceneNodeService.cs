@@ -9,6 +9,7 @@ using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Contracts.RequestResponse;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.SceneNodes;
+using SceneNodeInfo = Ixdalin.MapView.Api.Models.SceneNodeInfo;
 
 namespace Ixdalin.MapView.Api.Application.Services.Maps
 {
@@ -185,6 +186,10 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
             }
 
             var sceneNode = sceneNodeResult.Entity;
+            if (sceneNode == null)
+            {
+                return OperationResult<SceneNodeInfo>.FailureResult($"Scene node {sceneNodeId} not found.", (int)System.Net.HttpStatusCode.NotFound);
+            }
 
             var requestPayload = new DeleteSceneNodeRequest()
             {

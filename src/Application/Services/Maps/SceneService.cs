@@ -9,6 +9,7 @@ using Ixdalin.MessageBroker.Contracts.RequestResponse;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.Scenes;
 using MassTransit;
 using Microsoft.Extensions.Logging;
+using SceneInfo = Ixdalin.MapView.Api.Models.SceneInfo;
 
 namespace Ixdalin.MapView.Api.Application.Services.Maps
 {

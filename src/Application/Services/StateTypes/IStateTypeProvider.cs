@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using StateType = Ixdalin.MapView.Api.Models.StateType;
 
 namespace Ixdalin.MapView.Api.Application.Services.StateTypes
 {

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using ThreatLevel = Ixdalin.MapView.Api.Models.ThreatLevel;
 
 
 namespace Ixdalin.MapView.Api.Application.Services.ThreatLevels
