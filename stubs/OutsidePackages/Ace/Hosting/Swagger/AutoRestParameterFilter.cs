@@ -24,13 +24,13 @@ namespace Ixdalin.Ace.Hosting.Swagger
 
     internal static class AutoRestEnumExtension
     {
-        /// <summary>The x-ms-enum value for an enum type: its name, values passed as strings.</summary>
+        /// <summary>The x-ms-enum value for an enum type: its name, generated as a closed enum.</summary>
         public static OpenApiObject Create(Type enumType)
         {
             return new OpenApiObject
             {
                 ["name"] = new OpenApiString(enumType.Name),
-                ["modelAsString"] = new OpenApiBoolean(true)
+                ["modelAsString"] = new OpenApiBoolean(false)
             };
         }
     }
