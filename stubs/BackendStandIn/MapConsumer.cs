@@ -97,129 +97,92 @@ namespace BackendStandIn
         public async Task Consume(ConsumeContext<IAddSceneRequest> context)
         {
             var r = context.Message;
-            SceneInfo added;
-            List<SceneInfo> demoted;
-            lock (_lock)
+            List<SceneInfo> demoted = null;
+            await ChangeAsync<SceneInfo, ISceneModifiedResponse, ISceneAddedFact>(context, r.Context, () =>
             {
                 if (r.ParentSceneId != null && _scenes.All(s => s.Id != r.ParentSceneId))
                 {
-                    added = null;
-                    demoted = null;
+                    return (null, 404, $"Unknown parent scene {r.ParentSceneId}");
                 }
-                else
+
+                var scene = new SceneInfo
                 {
-                    added = new SceneInfo
-                    {
-                        Id = ++_lastSceneId,
-                        Name = r.Name,
-                        Description = r.Description,
-                        ParentSceneId = r.ParentSceneId,
-                        DivisionId = r.DivisionId,
-                        IsHome = r.IsHome,
-                        ConcurrencyToken = NewToken(),
-                    };
-                    _scenes.Add(added);
-                    demoted = DemoteOtherHomes(added);
-                    added = CopyScene(added, null, null);
-                }
-            }
-
-            if (added == null)
-            {
-                await RespondErrorAsync(context, 404, $"Unknown parent scene {r.ParentSceneId}");
-                return;
-            }
-
-            await context.RespondAsync<ISceneModifiedResponse>(new { Entity = added });
-            await context.Publish<ISceneAddedFact>(new { Entity = added, r.Context });
+                    Id = ++_lastSceneId,
+                    Name = r.Name,
+                    Description = r.Description,
+                    ParentSceneId = r.ParentSceneId,
+                    DivisionId = r.DivisionId,
+                    IsHome = r.IsHome,
+                    ConcurrencyToken = NewToken(),
+                };
+                _scenes.Add(scene);
+                demoted = DemoteOtherHomes(scene);
+                return (CopyScene(scene, null, null), 0, null);
+            });
             await PublishDemotedAsync(context, demoted, r.Context);
         }
 
         public async Task Consume(ConsumeContext<IUpdateSceneRequest> context)
         {
             var r = context.Message;
-            SceneInfo updated = null;
             List<SceneInfo> demoted = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            await ChangeAsync<SceneInfo, ISceneModifiedResponse, ISceneUpdatedFact>(context, r.Context, () =>
             {
                 var scene = _scenes.FirstOrDefault(s => s.Id == r.Id);
                 if (scene == null)
                 {
-                    (errorCode, error) = (404, $"Unknown scene {r.Id}");
+                    return (null, 404, $"Unknown scene {r.Id}");
                 }
-                else if (!SameToken(scene.ConcurrencyToken, r.ConcurrencyToken))
-                {
-                    (errorCode, error) = (409, $"Scene {r.Id} was changed by someone else: stale concurrency token");
-                }
-                else if (r.ParentSceneId != null && (r.ParentSceneId == r.Id || _scenes.All(s => s.Id != r.ParentSceneId)))
-                {
-                    (errorCode, error) = (404, $"Unknown parent scene {r.ParentSceneId}");
-                }
-                else
-                {
-                    scene.Name = r.Name;
-                    scene.Description = r.Description;
-                    scene.IsHome = r.IsHome;
-                    scene.ParentSceneId = r.ParentSceneId;
-                    scene.DivisionId = r.DivisionId;
-                    scene.ConcurrencyToken = NewToken();
-                    demoted = DemoteOtherHomes(scene);
-                    updated = CopyScene(scene, null, null);
-                }
-            }
 
-            if (updated == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (!SameToken(scene.ConcurrencyToken, r.ConcurrencyToken))
+                {
+                    return (null, 409, $"Scene {r.Id} was changed by someone else: stale concurrency token");
+                }
 
-            await context.RespondAsync<ISceneModifiedResponse>(new { Entity = updated });
-            await context.Publish<ISceneUpdatedFact>(new { Entity = updated, r.Context });
+                if (r.ParentSceneId != null && (r.ParentSceneId == r.Id || _scenes.All(s => s.Id != r.ParentSceneId)))
+                {
+                    return (null, 404, $"Unknown parent scene {r.ParentSceneId}");
+                }
+
+                scene.Name = r.Name;
+                scene.Description = r.Description;
+                scene.IsHome = r.IsHome;
+                scene.ParentSceneId = r.ParentSceneId;
+                scene.DivisionId = r.DivisionId;
+                scene.ConcurrencyToken = NewToken();
+                demoted = DemoteOtherHomes(scene);
+                return (CopyScene(scene, null, null), 0, null);
+            });
             await PublishDemotedAsync(context, demoted, r.Context);
         }
 
-        public async Task Consume(ConsumeContext<IDeleteSceneRequest> context)
+        public Task Consume(ConsumeContext<IDeleteSceneRequest> context)
         {
             // Deleting a scene deletes its nodes and image with it; a scene with sub-scenes stays.
             var r = context.Message;
-            SceneInfo deleted = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            return ChangeAsync<SceneInfo, ISceneModifiedResponse, ISceneDeletedFact>(context, r.Context, () =>
             {
                 var scene = _scenes.FirstOrDefault(s => s.Id == r.Id);
                 if (scene == null)
                 {
-                    (errorCode, error) = (404, $"Unknown scene {r.Id}");
+                    return (null, 404, $"Unknown scene {r.Id}");
                 }
-                else if (!SameToken(scene.ConcurrencyToken, r.ConcurrencyToken))
-                {
-                    (errorCode, error) = (409, $"Scene {r.Id} was changed by someone else: stale concurrency token");
-                }
-                else if (_scenes.Any(s => s.ParentSceneId == r.Id))
-                {
-                    (errorCode, error) = (409, $"Scene {r.Id} has sub-scenes: delete them first");
-                }
-                else
-                {
-                    _scenes.Remove(scene);
-                    _nodes.RemoveAll(n => n.SceneId == scene.Id);
-                    _images.RemoveAll(i => i.SceneId == scene.Id);
-                    deleted = CopyScene(scene, null, null);
-                }
-            }
 
-            if (deleted == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (!SameToken(scene.ConcurrencyToken, r.ConcurrencyToken))
+                {
+                    return (null, 409, $"Scene {r.Id} was changed by someone else: stale concurrency token");
+                }
 
-            await context.RespondAsync<ISceneModifiedResponse>(new { Entity = deleted });
-            await context.Publish<ISceneDeletedFact>(new { Entity = deleted, r.Context });
+                if (_scenes.Any(s => s.ParentSceneId == r.Id))
+                {
+                    return (null, 409, $"Scene {r.Id} has sub-scenes: delete them first");
+                }
+
+                _scenes.Remove(scene);
+                _nodes.RemoveAll(n => n.SceneId == scene.Id);
+                _images.RemoveAll(i => i.SceneId == scene.Id);
+                return (CopyScene(scene, null, null), 0, null);
+            });
         }
 
         // ---- scene nodes ----
@@ -237,116 +200,83 @@ namespace BackendStandIn
             return context.RespondAsync<ISceneNodesResponse>(new { SceneNodes = result });
         }
 
-        public async Task Consume(ConsumeContext<IAddSceneNodeRequest> context)
+        public Task Consume(ConsumeContext<IAddSceneNodeRequest> context)
         {
             var r = context.Message;
-            SceneNodeInfo added = null;
-            lock (_lock)
+            return ChangeAsync<SceneNodeInfo, ISceneNodeModifiedResponse, ISceneNodeAddedFact>(context, r.Context, () =>
             {
-                if (_scenes.Any(s => s.Id == r.SceneId))
+                if (_scenes.All(s => s.Id != r.SceneId))
                 {
-                    var node = new SceneNodeInfo
-                    {
-                        Id = ++_lastNodeId,
-                        SceneId = r.SceneId,
-                        ModuleNodeId = r.ModuleNodeId,
-                        ModuleId = r.ModuleId,
-                        Name = r.Name,
-                        Description = r.Description,
-                        JsonProperties = r.JsonProperties,
-                        ConcurrencyToken = NewToken(),
-                    };
-                    _nodes.Add(node);
-                    added = Copy(node);
+                    return (null, 404, $"Unknown scene {r.SceneId}");
                 }
-            }
 
-            if (added == null)
-            {
-                await RespondErrorAsync(context, 404, $"Unknown scene {r.SceneId}");
-                return;
-            }
-
-            await context.RespondAsync<ISceneNodeModifiedResponse>(new { Entity = added });
-            await context.Publish<ISceneNodeAddedFact>(new { Entity = added, r.Context });
+                var node = new SceneNodeInfo
+                {
+                    Id = ++_lastNodeId,
+                    SceneId = r.SceneId,
+                    ModuleNodeId = r.ModuleNodeId,
+                    ModuleId = r.ModuleId,
+                    Name = r.Name,
+                    Description = r.Description,
+                    JsonProperties = r.JsonProperties,
+                    ConcurrencyToken = NewToken(),
+                };
+                _nodes.Add(node);
+                return (Copy(node), 0, null);
+            });
         }
 
-        public async Task Consume(ConsumeContext<IUpdateSceneNodeRequest> context)
+        public Task Consume(ConsumeContext<IUpdateSceneNodeRequest> context)
         {
             var r = context.Message;
-            SceneNodeInfo updated = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            return ChangeAsync<SceneNodeInfo, ISceneNodeModifiedResponse, ISceneNodeUpdatedFact>(context, r.Context, () =>
             {
                 var node = _nodes.FirstOrDefault(n => n.Id == r.Id);
                 if (node == null)
                 {
-                    (errorCode, error) = (404, $"Unknown scene node {r.Id}");
+                    return (null, 404, $"Unknown scene node {r.Id}");
                 }
-                else if (!SameToken(node.ConcurrencyToken, r.ConcurrencyToken))
-                {
-                    (errorCode, error) = (409, $"Scene node {r.Id} was changed by someone else: stale concurrency token");
-                }
-                else if (_scenes.All(s => s.Id != r.SceneId))
-                {
-                    (errorCode, error) = (404, $"Unknown scene {r.SceneId}");
-                }
-                else
-                {
-                    node.SceneId = r.SceneId;
-                    node.ModuleNodeId = r.ModuleNodeId;
-                    node.ModuleId = r.ModuleId;
-                    node.Name = r.Name;
-                    node.Description = r.Description;
-                    node.JsonProperties = r.JsonProperties;
-                    node.ConcurrencyToken = NewToken();
-                    updated = Copy(node);
-                }
-            }
 
-            if (updated == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (!SameToken(node.ConcurrencyToken, r.ConcurrencyToken))
+                {
+                    return (null, 409, $"Scene node {r.Id} was changed by someone else: stale concurrency token");
+                }
 
-            await context.RespondAsync<ISceneNodeModifiedResponse>(new { Entity = updated });
-            await context.Publish<ISceneNodeUpdatedFact>(new { Entity = updated, r.Context });
+                if (_scenes.All(s => s.Id != r.SceneId))
+                {
+                    return (null, 404, $"Unknown scene {r.SceneId}");
+                }
+
+                node.SceneId = r.SceneId;
+                node.ModuleNodeId = r.ModuleNodeId;
+                node.ModuleId = r.ModuleId;
+                node.Name = r.Name;
+                node.Description = r.Description;
+                node.JsonProperties = r.JsonProperties;
+                node.ConcurrencyToken = NewToken();
+                return (Copy(node), 0, null);
+            });
         }
 
-        public async Task Consume(ConsumeContext<IDeleteSceneNodeRequest> context)
+        public Task Consume(ConsumeContext<IDeleteSceneNodeRequest> context)
         {
             var r = context.Message;
-            SceneNodeInfo deleted = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            return ChangeAsync<SceneNodeInfo, ISceneNodeModifiedResponse, ISceneNodeDeletedFact>(context, r.Context, () =>
             {
                 var node = _nodes.FirstOrDefault(n => n.Id == r.Id);
                 if (node == null)
                 {
-                    (errorCode, error) = (404, $"Unknown scene node {r.Id}");
+                    return (null, 404, $"Unknown scene node {r.Id}");
                 }
-                else if (!SameToken(node.ConcurrencyToken, r.ConcurrencyToken))
-                {
-                    (errorCode, error) = (409, $"Scene node {r.Id} was changed by someone else: stale concurrency token");
-                }
-                else
-                {
-                    _nodes.Remove(node);
-                    deleted = Copy(node);
-                }
-            }
 
-            if (deleted == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (!SameToken(node.ConcurrencyToken, r.ConcurrencyToken))
+                {
+                    return (null, 409, $"Scene node {r.Id} was changed by someone else: stale concurrency token");
+                }
 
-            await context.RespondAsync<ISceneNodeModifiedResponse>(new { Entity = deleted });
-            await context.Publish<ISceneNodeDeletedFact>(new { Entity = deleted, r.Context });
+                _nodes.Remove(node);
+                return (Copy(node), 0, null);
+            });
         }
 
         // ---- scene images (one per scene, found by its scene id) ----
@@ -363,86 +293,87 @@ namespace BackendStandIn
             return context.RespondAsync<ISceneImagesResponse>(new { SceneImages = result });
         }
 
-        public async Task Consume(ConsumeContext<IAddSceneImageRequest> context)
+        public Task Consume(ConsumeContext<IAddSceneImageRequest> context)
         {
             var r = context.Message;
-            SceneImageInfo added = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            return ChangeAsync<SceneImageInfo, ISceneImageModifiedResponse, ISceneImageAddedFact>(context, r.Context, () =>
             {
                 if (_scenes.All(s => s.Id != r.SceneId))
                 {
-                    (errorCode, error) = (404, $"Unknown scene {r.SceneId}");
+                    return (null, 404, $"Unknown scene {r.SceneId}");
                 }
-                else if (_images.Any(i => i.SceneId == r.SceneId))
-                {
-                    (errorCode, error) = (409, $"Scene {r.SceneId} has an image already: update it");
-                }
-                else
-                {
-                    var image = new SceneImageInfo
-                    {
-                        Id = ++_lastImageId,
-                        SceneId = r.SceneId,
-                        ContentType = r.ContentType,
-                        Image = r.Image,
-                        FileName = r.FileName,
-                        ConcurrencyToken = NewToken(),
-                    };
-                    _images.Add(image);
-                    added = Copy(image);
-                }
-            }
 
-            if (added == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (_images.Any(i => i.SceneId == r.SceneId))
+                {
+                    return (null, 409, $"Scene {r.SceneId} has an image already: update it");
+                }
 
-            await context.RespondAsync<ISceneImageModifiedResponse>(new { Entity = added });
-            await context.Publish<ISceneImageAddedFact>(new { Entity = added, r.Context });
+                var image = new SceneImageInfo
+                {
+                    Id = ++_lastImageId,
+                    SceneId = r.SceneId,
+                    ContentType = r.ContentType,
+                    Image = r.Image,
+                    FileName = r.FileName,
+                    ConcurrencyToken = NewToken(),
+                };
+                _images.Add(image);
+                return (Copy(image), 0, null);
+            });
         }
 
-        public async Task Consume(ConsumeContext<IUpdateSceneImageRequest> context)
+        public Task Consume(ConsumeContext<IUpdateSceneImageRequest> context)
         {
             var r = context.Message;
-            SceneImageInfo updated = null;
-            int errorCode = 0;
-            string error = null;
-            lock (_lock)
+            return ChangeAsync<SceneImageInfo, ISceneImageModifiedResponse, ISceneImageUpdatedFact>(context, r.Context, () =>
             {
                 var image = _images.FirstOrDefault(i => i.SceneId == r.SceneId);
                 if (image == null)
                 {
-                    (errorCode, error) = (404, $"Scene {r.SceneId} has no image");
+                    return (null, 404, $"Scene {r.SceneId} has no image");
                 }
-                else if (!SameToken(image.ConcurrencyToken, r.ConcurrencyToken))
-                {
-                    (errorCode, error) = (409, $"The image of scene {r.SceneId} was changed by someone else: stale concurrency token");
-                }
-                else
-                {
-                    image.ContentType = r.ContentType;
-                    image.Image = r.Image;
-                    image.FileName = r.FileName;
-                    image.ConcurrencyToken = NewToken();
-                    updated = Copy(image);
-                }
-            }
 
-            if (updated == null)
-            {
-                await RespondErrorAsync(context, errorCode, error);
-                return;
-            }
+                if (!SameToken(image.ConcurrencyToken, r.ConcurrencyToken))
+                {
+                    return (null, 409, $"The image of scene {r.SceneId} was changed by someone else: stale concurrency token");
+                }
 
-            await context.RespondAsync<ISceneImageModifiedResponse>(new { Entity = updated });
-            await context.Publish<ISceneImageUpdatedFact>(new { Entity = updated, r.Context });
+                image.ContentType = r.ContentType;
+                image.Image = r.Image;
+                image.FileName = r.FileName;
+                image.ConcurrencyToken = NewToken();
+                return (Copy(image), 0, null);
+            });
         }
 
         // ---- helpers ----
+
+        /// <summary>
+        /// Runs <paramref name="change"/> under the lock; it returns the changed entity (a copy), or null with an
+        /// error code and message. Answers the error, or answers the entity and publishes it as the fact with
+        /// <paramref name="changeContext"/>.
+        /// </summary>
+        private async Task ChangeAsync<TEntity, TResponse, TFact>(ConsumeContext context, IDictionary<string, string> changeContext,
+            Func<(TEntity Entity, int ErrorCode, string Error)> change)
+            where TEntity : class
+            where TResponse : class
+            where TFact : class
+        {
+            (TEntity Entity, int ErrorCode, string Error) outcome;
+            lock (_lock)
+            {
+                outcome = change();
+            }
+
+            if (outcome.Entity == null)
+            {
+                await RespondErrorAsync(context, outcome.ErrorCode, outcome.Error);
+                return;
+            }
+
+            await context.RespondAsync<TResponse>(new { Entity = outcome.Entity });
+            await context.Publish<TFact>(new { Entity = outcome.Entity, Context = changeContext });
+        }
 
         /// <summary>A home scene is the only one of its division: the others lose the mark (call under the lock).</summary>
         private List<SceneInfo> DemoteOtherHomes(SceneInfo home)
