@@ -59,9 +59,6 @@ namespace Ixdalin.MapView.Api.Application.Services.Areas
                 var decoded = this._domainsServiceAdapter.Decode(query.Cursor);
                 query.Cursor = decoded.Cursor;
                 domains = this._domainsServiceAdapter.GetAllNextActiveDomains(decoded.Domain).ToList();
-                // Move the execution service on to the cursor's domain, so CurrentDomain follows the loop.
-                while (this._domainsServiceAdapter.CurrentDomain != null && this._domainsServiceAdapter.CurrentDomain != decoded.Domain)
-                    this._domainsServiceAdapter.IncrementDomain();
             }
 
             var areas = new List<Ixdalin.MapView.Api.Models.Area>();

@@ -72,9 +72,6 @@ namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
 
                 // Filter out the active domains starting with the domainKey until the last accessible domain.
                 domains = _domainsServiceAdapter.GetAllNextActiveDomains(domainCursor.Domain).ToList();
-                // Move the execution service on to the cursor's domain, so CurrentDomain follows the loop.
-                while (_domainsServiceAdapter.CurrentDomain != null && _domainsServiceAdapter.CurrentDomain != domainCursor.Domain)
-                    _domainsServiceAdapter.IncrementDomain();
             }
 
             // The page is closed only when the collected count equals the requested limit exactly.

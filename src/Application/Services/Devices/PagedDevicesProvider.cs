@@ -70,9 +70,6 @@ namespace Ixdalin.MapView.Api.Application.Services.Devices
 
                 // Filter out the active domains starting with the domainKey until the last accessible domain.
                 domains = _domainsServiceAdapter.GetAllNextActiveDomains(domainCursor.Domain).ToList();
-                // Move the execution service on to the cursor's domain, so CurrentDomain follows the loop.
-                while (_domainsServiceAdapter.CurrentDomain != null && _domainsServiceAdapter.CurrentDomain != domainCursor.Domain)
-                    _domainsServiceAdapter.IncrementDomain();
             }
 
             // The page ends only when the merged count equals the requested limit exactly.

@@ -70,8 +70,9 @@ namespace Ixdalin.MapView.Api.Application.Services.Domains
         }
 
         /// <summary>
-        /// Returns the given domain and all that sort after it; a domain not in the list, such as
-        /// one no longer granted, gives an empty result.
+        /// Returns the given domain and all that sort after it, and moves the position to that
+        /// domain, so a run resumed from a cursor goes on from there; a domain not in the list, such
+        /// as one no longer granted, gives an empty result and a position past the last domain.
         /// </summary>
         public IReadOnlyCollection<string> GetAllNextActiveDomains(string currentDomain)
         {
@@ -87,12 +88,14 @@ namespace Ixdalin.MapView.Api.Application.Services.Domains
 
             if (!_activeDomains.Contains(currentDomain))
             {
+                _currentIndex = _activeDomains.Count;
                 return Array.Empty<string>();
             }
 
             var nextAllActiveDomains = new List<string>();
 
             var currentDomainIndex = _activeDomains.IndexOf(currentDomain);
+            _currentIndex = currentDomainIndex;
 
             _activeDomains.ForEach(domain =>
             {

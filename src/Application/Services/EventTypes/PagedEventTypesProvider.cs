@@ -65,9 +65,6 @@ namespace Ixdalin.MapView.Api.Application.Services.EventTypes
 
                 query.Cursor = decodedCursor.Cursor;
                 activeDomains = _domainsServiceAdapter.GetAllNextActiveDomains(decodedCursor.Domain).ToList();
-                // Move the execution service on to the cursor's domain, so CurrentDomain follows the loop.
-                while (_domainsServiceAdapter.CurrentDomain != null && _domainsServiceAdapter.CurrentDomain != decodedCursor.Domain)
-                    _domainsServiceAdapter.IncrementDomain();
             }
 
             var eventTypes = new List<EventType>();
