@@ -164,9 +164,10 @@ namespace Ixdalin.MapView.Api.Tests
         {
             await using var admin = await ConnectAsync("mapstream", "admin",
                 "OnSceneInfoAdded", "OnSceneInfoModified", "OnSceneInfoRemoved", "OnSceneNodeInfoAdded", "OnSceneImageInfoAdded");
+            await using var viewer = await ConnectAsync("mapstream", "viewer", "OnSceneImageInfoAdded");
             var client = await _fixture.ClientAsync("admin");
 
-            var created = await client.PostAsJsonAsync("api/Scenes", new { Name = "Stream test", DivisionId = "1", IsHome = false });
+            var created = await client.PostAsJsonAsync("api/Scenes", new { Name = "Stream test", DivisionId = "2", IsHome = false });
             created.EnsureSuccessStatusCode();
             var scene = JsonDocument.Parse(await created.Content.ReadAsStringAsync()).RootElement;
             var id = scene.GetProperty("id").GetInt32();
@@ -180,6 +181,10 @@ namespace Ixdalin.MapView.Api.Tests
             (await client.PostAsJsonAsync("api/SceneImages", new { SceneId = id, ContentType = "image/png", FileName = "plan.png", Image = new byte[] { 1, 2, 3 } }))
                 .EnsureSuccessStatusCode();
             await admin.NextAsync("OnSceneImageInfoAdded", i => i.GetProperty("sceneId").GetInt32() == id);
+
+            // The scene lies in division 2, which the viewer is not granted.
+            await Task.Delay(1000);
+            Assert.DoesNotContain(viewer.Received, x => x.Body.GetProperty("sceneId").GetInt32() == id);
         }
     }
 }
