@@ -76,9 +76,10 @@ namespace Ixdalin.MapView.Api.Application.Services.Areas
                 areas.AddRange(response.Results);
                 this._domainsServiceAdapter.IncrementDomain();
 
-                // Stops only when the page is exactly full; for example with a limit of 10, 4
-                // areas from the first domain leave a limit of 6 for the next.
-                if (areas.Count == requestedLimit)
+                // Stops when the page is exactly full, or when the domain still has a cursor after a
+                // page that filtering made short; for example with a limit of 10, 4 areas from the
+                // first domain and no cursor leave a limit of 6 for the next.
+                if (areas.Count == requestedLimit || response.NextCursor != null)
                 {
                     // The current domain is used up, so the next page starts at the following
                     // domain with no inner cursor; with no domain left there is no next page.

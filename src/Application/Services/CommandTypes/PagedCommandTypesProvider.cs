@@ -74,7 +74,8 @@ namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
                 domains = _domainsServiceAdapter.GetAllNextActiveDomains(domainCursor.Domain).ToList();
             }
 
-            // The page is closed only when the collected count equals the requested limit exactly.
+            // The page is closed when the collected count equals the requested limit exactly, or
+            // when a domain still has a cursor after a short page.
             List<CommandType> commandTypes = new List<CommandType>();
             string nextCursor = null;
 
@@ -98,8 +99,9 @@ namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
                 _domainsServiceAdapter.IncrementDomain();
 
                 // Check if the current command type length is equal to the requested One.
-                // When true, update the nextCursor and exit the loop.
-                if (commandTypes.Count == requestedLimit)
+                // When true, or when the domain still has a cursor after a page that filtering made
+                // short, update the nextCursor and exit the loop.
+                if (commandTypes.Count == requestedLimit || commandTypeDomainResult.NextCursor != null)
                 {
                     // The limit is reached and this domain has nothing more to return.
                     if (commandTypeDomainResult.NextCursor == null)

@@ -72,7 +72,8 @@ namespace Ixdalin.MapView.Api.Application.Services.Devices
                 domains = _domainsServiceAdapter.GetAllNextActiveDomains(domainCursor.Domain).ToList();
             }
 
-            // The page ends only when the merged count equals the requested limit exactly.
+            // The page ends when the merged count equals the requested limit exactly, or when a
+            // domain still has a cursor after a short page.
             List<Device> devices = new List<Device>();
             string nextCursor = null;
 
@@ -94,8 +95,9 @@ namespace Ixdalin.MapView.Api.Application.Services.Devices
                 _domainsServiceAdapter.IncrementDomain();
 
                 // Check if the current device length is equal to the requested One.
-                // When true, update the nextCursor and exit the loop.
-                if (devices.Count == requestedLimit)
+                // When true, or when the domain still has a cursor after a page that filtering made
+                // short, update the nextCursor and exit the loop.
+                if (devices.Count == requestedLimit || deviceDomainResult.NextCursor != null)
                 {
                     // The count just reached the limit, and this domain reported no further items.
                     if (deviceDomainResult.NextCursor == null)

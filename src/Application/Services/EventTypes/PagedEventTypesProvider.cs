@@ -85,9 +85,10 @@ namespace Ixdalin.MapView.Api.Application.Services.EventTypes
                 // becomes the domain after the one just queried.
                 _domainsServiceAdapter.IncrementDomain();
 
-                // Only an exact match ends the page; with a limit of 10, 6 from the first domain
+                // An exact match ends the page, and so does a cursor of this domain after a page that
+                // filtering made short; with a limit of 10, 6 from the first domain and no cursor
                 // leave a limit of 4 for the next.
-                if (eventTypes.Count == requestedLimit)
+                if (eventTypes.Count == requestedLimit || queryResponse.NextCursor != null)
                 {
                     // This domain is exhausted, so the next page starts at the following domain
                     // with no inner cursor; if none follows, there is no next page.
