@@ -44,8 +44,9 @@ namespace Ixdalin.MapView.Api.Services
       _logger.LogDebug("Requesting versions ...");
 
       // The publish task is not awaited, so a failure here never stops the timer from
-      // rescheduling.
-      _publisher.Publish(new SendVersionCommand());
+      // rescheduling; a failed publish is logged.
+      _publisher.Publish(new SendVersionCommand())
+        .ContinueWith(t => _logger.LogWarning(t.Exception, "Failed to request versions"), TaskContinuationOptions.OnlyOnFaulted);
 
       // A period of 0 makes each run one-shot; rescheduling here means a slow run never overlaps
       // the next.
