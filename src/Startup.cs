@@ -101,7 +101,7 @@ namespace Ixdalin.MapView.Api
 
       // The options section is read under the base type name ApiOptions, not MapViewApiOptions.
       MapViewApiOptions = Configuration.GetSection(nameof(ApiOptions)).Get<MapViewApiOptions>();
-      MapViewApiOptions.SetDefaultOptions(httpServerOptions, "MapViewApi", "Access Management System Map View API");
+      MapViewApiOptions.SetDefaultOptions(httpServerOptions, ApiConstants.Scope, ApiConstants.ApiDisplayName);
       MapViewApiOptions.ValidateOptions();
       services.AddSingleton(MapViewApiOptions);
       

@@ -1,6 +1,7 @@
 using System.Linq;
 using Ixdalin.Ace.Core.Authentication;
 using Ixdalin.Ace.Authorization.Client;
+using Ixdalin.MapView.Api.Authorization;
 using IdentityServer4.AccessTokenValidation;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
@@ -27,13 +28,13 @@ namespace Ixdalin.MapView.Api.Configuration
                     .RequireAuthenticatedUser()
                     .Build();
 
-                options.AddPolicy("ViewOnlineSwipe", policy =>
+                options.AddPolicy(MapViewApiPolicies.ViewOnlineSwipe, policy =>
                 {
                     policy.RequireClaim("http://boschsecurity.com/claims/viewonlineswipe", true.ToString());
                     policy.AddAuthenticationSchemes(defaultAuthenticationSchemes);
                 });
 
-                options.AddPolicy("CanUseMapViewer", policy =>
+                options.AddPolicy(MapViewApiPolicies.CanUseMapViewer, policy =>
                 {
                     policy.RequireClaim("http://boschsecurity.com/claims/canviewmaps", true.ToString());
                     policy.AddAuthenticationSchemes(defaultAuthenticationSchemes);

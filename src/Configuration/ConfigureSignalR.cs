@@ -16,9 +16,9 @@ namespace Ixdalin.MapView.Api.Configuration
         {
             app.UseEndpoints(endpoints =>
             {
-                endpoints.MapHub<AccessEventsHub>("/eventstream");
-                endpoints.MapHub<StateHub>("/statestream");
-                endpoints.MapHub<MapHub>("/mapstream");
+                endpoints.MapHub<AccessEventsHub>(ApiConstants.EventStreamPath);
+                endpoints.MapHub<StateHub>(ApiConstants.StateStreamPath);
+                endpoints.MapHub<MapHub>(ApiConstants.MapStreamPath);
             });
 
             return app;

@@ -63,7 +63,7 @@ namespace Ixdalin.MapView.Api.Configuration
                                 TokenUrl = new Uri(authority + "connect/token"),
                                 Scopes = new Dictionary<string, string>
                                 {
-                                    {"MapViewApi", "Access Management System Map View API"}
+                                    {ApiConstants.Scope, ApiConstants.ApiDisplayName}
                                 }
                             }
                         }
@@ -83,7 +83,7 @@ namespace Ixdalin.MapView.Api.Configuration
                                     Id = "oauth2"
                                 }
                             },
-                            new[] {"MapViewApi"}
+                            new[] {ApiConstants.Scope}
                         }
                     });
 

@@ -7,6 +7,8 @@ using Microsoft.Extensions.Logging;
 using Ixdalin.MapView.Api.Application.Services;
 using Ixdalin.MapView.Api.Application.Services.AccessEvents;
 using Ixdalin.MapView.Api.Application.Services.Sessions;
+using Ixdalin.MapView.Api.Authorization;
+using Ixdalin.MapView.Api.Configuration;
 using Ixdalin.MapView.Api.Hubs;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Facts.Events;
@@ -61,12 +63,12 @@ namespace Ixdalin.MapView.Api.Consumers
                         return null;
                     }
 
-                    if (!context.Policies.Contains("ViewOnlineSwipe"))
+                    if (!context.Policies.Contains(MapViewApiPolicies.ViewOnlineSwipe))
                     {
                         return null;
                     }
 
-                    if (!context.Properties.TryGetValue("AccessEventsFilter", out var value))
+                    if (!context.Properties.TryGetValue(MapViewApiConstants.AccessEventsPropertyKey, out var value))
                     {
                         return null;
                     }

@@ -54,7 +54,7 @@ namespace Ixdalin.MapView.Api.Consumers
             return new VersionFact
             { 
                 Id = "AccessManagementSystemMapViewApi",
-                Name = "Access Management System Map View API",
+                Name = ApiConstants.FullDisplayName,
                 Description = "Provides services related to Map View for Access Management System.",
                 IsApi = true,
                 Version = apiVersion,

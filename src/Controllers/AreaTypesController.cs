@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.AreaTypes;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -16,7 +17,7 @@ namespace Ixdalin.MapView.Api.Controllers
     /// Area types of one domain, or of every domain granted to the user when none is given.
     /// </summary>
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     [MessageBrokerExceptionFilter]

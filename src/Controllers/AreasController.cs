@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.Areas;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Integration.Attributes;
 using Microsoft.AspNetCore.Authorization;
@@ -18,7 +19,7 @@ namespace Ixdalin.MapView.Api.Controllers
   /// API for areas, paged across the domains granted to the user.
   /// </summary>
   [ApiVersion("1.0")]
-  [Authorize(Policy = "CanUseMapViewer")]
+  [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
   [Route("api/[controller]")]
   [MessageBrokerExceptionFilter]
   [ApiController]

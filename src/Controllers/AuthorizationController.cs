@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Application.Services.Policies;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
@@ -12,7 +13,7 @@ namespace Ixdalin.MapView.Api.Controllers
     /// The claims and the granted divisions of the calling user.
     /// </summary>
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     public class AuthorizationController : ControllerBase

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.CommandTypes;
 using Ixdalin.MapView.Api.Application.Services.Commands;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Configuration;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
@@ -18,7 +19,7 @@ using CommandType = Ixdalin.MapView.Api.Models.CommandType;
 namespace Ixdalin.MapView.Api.Controllers
 {
   [ApiVersion("1.0")]
-  [Authorize(Policy = "CanUseMapViewer")]
+  [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
   [Route("api/[controller]")]
   [MessageBrokerExceptionFilter]
   [ApiController]
@@ -113,7 +114,7 @@ namespace Ixdalin.MapView.Api.Controllers
 
     private bool HasPermission(CommandType commandType, UserContext userContext)
     {
-      var requiredPermission = commandType.Properties.TryGetValue("CommandTypePropertiesKeys.RequiredPermissionName", out var permission);
+      var requiredPermission = commandType.Properties.TryGetValue(Constants.RequiredPermissionName, out var permission);
       if (requiredPermission)
       {
         var requiredClaim = GetRequiredClaim(permission);

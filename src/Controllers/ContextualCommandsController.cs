@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using AutoMapper;
 using Ixdalin.Ace.Authorization.Client.Extensions;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Configuration;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
@@ -26,7 +27,7 @@ namespace Ixdalin.MapView.Api.Controllers
   /// commands that may be issued for this device.
   /// </summary>
   [ApiVersion("1.0")]
-  [Authorize(Policy = "CanUseMapViewer")]
+  [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
   [Route("api/[controller]")]
   [MessageBrokerExceptionFilter]
   [ApiController]

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.CredentialHolders;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Integration.Attributes;
 using Microsoft.AspNetCore.Authorization;
@@ -15,7 +16,7 @@ namespace Ixdalin.MapView.Api.Controllers
   /// API for Credential holder photos.
   /// </summary>
   [ApiVersion("1.0")]
-  [Authorize(Policy = "CanUseMapViewer")]
+  [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
   [Route("api/[controller]")]
   [MessageBrokerExceptionFilter]
   [ApiController]

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.DeviceTypes;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -19,7 +20,7 @@ namespace Ixdalin.MapView.Api.Controllers
     /// message broker failures raised by the provider into HTTP responses.
     /// </summary>
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     [MessageBrokerExceptionFilter]

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.Devices;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Integration.Attributes;
 using Microsoft.AspNetCore.Authorization;
@@ -20,7 +21,7 @@ namespace Ixdalin.MapView.Api.Controllers
   /// Returns the command type ID (required to query command descriptions in the command controller).
   /// </summary>
   [ApiVersion("1.0")]
-  [Authorize(Policy = "CanUseMapViewer")]
+  [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
   [Route("api/[controller]")]
   [MessageBrokerExceptionFilter]
   [ApiController]

@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.EventTypes;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -14,7 +15,7 @@ using Swashbuckle.AspNetCore.Annotations;
 namespace Ixdalin.MapView.Api.Controllers
 {
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     [MessageBrokerExceptionFilter]

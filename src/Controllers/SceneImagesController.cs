@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.Maps;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -16,7 +17,7 @@ using SceneImageInfo = Ixdalin.MapView.Api.Models.SceneImageInfo;
 namespace Ixdalin.MapView.Api.Controllers
 {
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     [MessageBrokerExceptionFilter]
@@ -91,7 +92,7 @@ namespace Ixdalin.MapView.Api.Controllers
         [SwaggerOperation(Tags = new[] { "SceneImages" }, OperationId = "SceneImages_Create")]
         [SwaggerResponse(201, Type = typeof(SceneImageInfo))]
         public async Task<IActionResult> Create([FromBody][Required] SceneImageInfo sceneImageInfo,
-            [FromHeader(Name = "ClientIdentifier")][Required] string clientId)
+            [FromHeader(Name = Constants.ClientIdentifierKey)][Required] string clientId)
         {
             _logger.LogInformation("SceneImagesController: POST api/scenes");
             // The header is marked Required, but an empty value can still bind, so it is checked
@@ -131,7 +132,7 @@ namespace Ixdalin.MapView.Api.Controllers
         [ProducesResponseType(typeof(SceneImageInfo), 200)]
         public async Task<IActionResult> Update(int id,
             [FromBody][Required] SceneImageInfo sceneImageInfo,
-            [FromHeader(Name = "ClientIdentifier")][Required] string clientId)
+            [FromHeader(Name = Constants.ClientIdentifierKey)][Required] string clientId)
         {
             _logger.LogInformation("SceneImagesController: PUT api/sceneImages/{id}");
 

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.Maps;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -15,7 +16,7 @@ using SceneNodeInfo = Ixdalin.MapView.Api.Models.SceneNodeInfo;
 namespace Ixdalin.MapView.Api.Controllers
 {
     [ApiVersion("1.0")]
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     [Route("api/[controller]")]
     [ApiController]
     [MessageBrokerExceptionFilter]
@@ -93,7 +94,7 @@ namespace Ixdalin.MapView.Api.Controllers
         [SwaggerOperation(Tags = new[] { "SceneNodes" }, OperationId = "SceneNodes_Create")]
         [SwaggerResponse(201, Type = typeof(SceneNodeInfo))]
         public async Task<IActionResult> Create([FromBody][Required] SceneNodeInfo sceneNodeInfo,
-            [FromHeader(Name = "ClientIdentifier")][Required] string clientId)
+            [FromHeader(Name = Constants.ClientIdentifierKey)][Required] string clientId)
         {
             _logger.LogInformation("SceneNodesController: POST api/sceneNodes");
             // The header is marked Required, but an empty value can still bind, so it is rejected
@@ -133,7 +134,7 @@ namespace Ixdalin.MapView.Api.Controllers
         [ProducesResponseType(typeof(SceneNodeInfo), 200)]
         public async Task<IActionResult> Update(int id,
             [FromBody][Required] SceneNodeInfo sceneNodeInfo,
-            [FromHeader(Name = "ClientIdentifier")][Required] string clientId)
+            [FromHeader(Name = Constants.ClientIdentifierKey)][Required] string clientId)
         {
             _logger.LogInformation("SceneNodesController: PUT api/sceneNodes/{id}");
 
@@ -178,7 +179,7 @@ namespace Ixdalin.MapView.Api.Controllers
         [SwaggerOperation(Tags = new[] { "SceneNodes" }, OperationId = "SceneNodes_Delete")]
         [ProducesResponseType(204)]
         public async Task<IActionResult> Delete(int id,
-            [FromHeader(Name = "ClientIdentifier")][Required] string clientId)
+            [FromHeader(Name = Constants.ClientIdentifierKey)][Required] string clientId)
         {
             _logger.LogInformation("SceneNodesController: DELETE api/sceneNodes/{id}");
 

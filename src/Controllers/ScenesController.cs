@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.Maps;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -19,7 +20,7 @@ namespace Ixdalin.MapView.Api.Controllers
 	/// with 400 before the action body runs.
 	/// </summary>
 	[ApiVersion("1.0")]
-	[Authorize(Policy = "CanUseMapViewer")]
+	[Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
 	[Route("api/[controller]")]
 	[ApiController]
 	[MessageBrokerExceptionFilter]
@@ -93,7 +94,7 @@ namespace Ixdalin.MapView.Api.Controllers
 		[Produces("application/json", Type = typeof(SceneInfo))]
 		[SwaggerOperation(Tags = new[] { "Scenes" }, OperationId = "Scenes_Create")]
 		[SwaggerResponse(201, Type = typeof(SceneInfo))]
-		public async Task<IActionResult> Create([FromBody][System.ComponentModel.DataAnnotations.Required]SceneInfo sceneInfo, [FromHeader(Name = "ClientIdentifier")][System.ComponentModel.DataAnnotations.Required]string clientId)
+		public async Task<IActionResult> Create([FromBody][System.ComponentModel.DataAnnotations.Required]SceneInfo sceneInfo, [FromHeader(Name = Constants.ClientIdentifierKey)][System.ComponentModel.DataAnnotations.Required]string clientId)
 		{
 			_logger.LogInformation("ScenesController: POST api/scenes");
 
@@ -131,7 +132,7 @@ namespace Ixdalin.MapView.Api.Controllers
 		[Produces("application/json", Type = typeof(SceneInfo))]
 		[SwaggerOperation(Tags = new[] { "Scenes" }, OperationId = "Scenes_Update")]
 		[ProducesResponseType(typeof(SceneInfo), StatusCodes.Status200OK)]
-		public async Task<IActionResult> Update(int id, [FromBody][System.ComponentModel.DataAnnotations.Required]SceneInfo sceneInfo, [FromHeader(Name = "ClientIdentifier")][System.ComponentModel.DataAnnotations.Required]string clientId)
+		public async Task<IActionResult> Update(int id, [FromBody][System.ComponentModel.DataAnnotations.Required]SceneInfo sceneInfo, [FromHeader(Name = Constants.ClientIdentifierKey)][System.ComponentModel.DataAnnotations.Required]string clientId)
 		{
 			_logger.LogInformation("ScenesController: PUT api/scenes/{id}");
 
@@ -170,7 +171,7 @@ namespace Ixdalin.MapView.Api.Controllers
 		[Consumes("application/json")]
 		[SwaggerOperation(Tags = new[] { "Scenes" }, OperationId = "Scenes_SetHomeScene")]
 		[ProducesResponseType(StatusCodes.Status204NoContent)]
-		public async Task<IActionResult> SetHomeScene(int id, [FromHeader(Name = "ClientIdentifier")][System.ComponentModel.DataAnnotations.Required]string clientId)
+		public async Task<IActionResult> SetHomeScene(int id, [FromHeader(Name = Constants.ClientIdentifierKey)][System.ComponentModel.DataAnnotations.Required]string clientId)
 		{
 			_logger.LogInformation("ScenesController: PUT api/scenes/{id}/sethome");
 
@@ -204,7 +205,7 @@ namespace Ixdalin.MapView.Api.Controllers
 		[Consumes("application/json")]
 		[SwaggerOperation(Tags = new[] { "Scenes" }, OperationId = "Scenes_Delete")]
 		[ProducesResponseType(StatusCodes.Status204NoContent)]
-		public async Task<IActionResult> Delete(int id, [FromBody] byte[] concurrencyToken, [FromHeader(Name = "ClientIdentifier")][System.ComponentModel.DataAnnotations.Required]string clientId)
+		public async Task<IActionResult> Delete(int id, [FromBody] byte[] concurrencyToken, [FromHeader(Name = Constants.ClientIdentifierKey)][System.ComponentModel.DataAnnotations.Required]string clientId)
 		{
 			_logger.LogInformation("ScenesController: DELETE api/scenes/{id}");
 

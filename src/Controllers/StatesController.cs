@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Ixdalin.Ace.Authorization.Client.Extensions;
 using Ixdalin.MapView.Api.Application.Services.States;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Integration.Attributes;
@@ -17,7 +18,7 @@ namespace Ixdalin.MapView.Api.Controllers
 	/// </summary>
 	[ApiVersion("1.0")]
 	[Route("api/[controller]")]
-	[Authorize(Policy = "CanUseMapViewer")]
+	[Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
 	[ApiController]
 	[MessageBrokerExceptionFilter]
 	public class StatesController : ControllerBase

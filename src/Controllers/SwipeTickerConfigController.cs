@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Application.Services.SwipeTickerConfig;
+using Ixdalin.MapView.Api.Authorization;
 using Ixdalin.MapView.Api.Models;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
@@ -18,7 +19,7 @@ namespace Ixdalin.MapView.Api.Controllers
 	/// configuration.
 	/// </summary>
 	[ApiVersion("1.0")]
-	[Authorize(Policy = "CanUseMapViewer")]
+	[Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
 	[Route("api/[controller]")]
 	[ApiController]
 	[MessageBrokerExceptionFilter]

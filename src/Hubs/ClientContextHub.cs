@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Ixdalin.MapView.Api.Application.Services.Sessions;
+using Ixdalin.MapView.Api.Authorization;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.SignalR;
 
@@ -11,7 +12,7 @@ namespace Ixdalin.MapView.Api.Hubs
     /// on connect from the current user, removed on disconnect. The consumers push to the
     /// connections that this repository holds.
     /// </summary>
-    [Authorize(Policy = "CanUseMapViewer")]
+    [Authorize(Policy = MapViewApiPolicies.CanUseMapViewer)]
     public abstract class ClientContextHub : Hub
     {
         protected ClientContextHub(IClientContextRepository clientRepository, IUserService userService)

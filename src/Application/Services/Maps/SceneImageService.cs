@@ -85,7 +85,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 UserContext = userContext,
                 Context = new Dictionary<string, string>
                 {
-                    { "ClientIdentifier", clientId }
+                    { Constants.ClientIdentifierKey, clientId }
                 }
             };
             var (responseTask, errorTask) = await _addRequestClient
@@ -126,7 +126,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 UserContext = userContext,
                 Context = new Dictionary<string, string>
                 {
-                    { "ClientIdentifier", clientId }
+                    { Constants.ClientIdentifierKey, clientId }
                 }
             };
             var (responseTask, errorTask) = await _updateRequestClient

@@ -110,7 +110,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 UserContext = userContext,
                 Context = new Dictionary<string, string>
                 {
-                    ["ClientIdentifier"] = clientId
+                    [Constants.ClientIdentifierKey] = clientId
                 }
             };
 
@@ -153,7 +153,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 UserContext = userContext,
                 Context = new Dictionary<string, string>
                 {
-                    ["ClientIdentifier"] = clientId
+                    [Constants.ClientIdentifierKey] = clientId
                 }
             };
 
@@ -198,7 +198,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 UserContext = userContext,
                 Context = new Dictionary<string, string>
                 {
-                    ["ClientIdentifier"] = clientId
+                    [Constants.ClientIdentifierKey] = clientId
                 }
             };
 

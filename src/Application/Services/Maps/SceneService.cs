@@ -143,7 +143,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 DivisionId = sceneInfo.DivisionId,
                 Context = new Dictionary<string, string>
                 {
-                    {"ClientIdentifier", clientId}
+                    {Constants.ClientIdentifierKey, clientId}
                 },
                 UserContext = userContext
             };
@@ -199,7 +199,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 DivisionId = sceneInfo.DivisionId,
                 Context = new Dictionary<string, string>
                 {
-                    {"ClientIdentifier", clientId}
+                    {Constants.ClientIdentifierKey, clientId}
                 },
                 UserContext = userContext
             };
@@ -263,7 +263,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 DivisionId = scene.DivisionId,
                 Context = new Dictionary<string, string>
                 {
-                    {"ClientIdentifier", clientId}
+                    {Constants.ClientIdentifierKey, clientId}
                 },
                 UserContext = userContext
             };
@@ -306,7 +306,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 ConcurrencyToken = concurrencyToken,
                 Context = new Dictionary<string, string>
                 {
-                    {"ClientIdentifier", clientId}
+                    {Constants.ClientIdentifierKey, clientId}
                 },
                 UserContext = userContext
             };

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
+using Ixdalin.MapView.Api.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 
@@ -16,7 +17,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Sessions
             new Dictionary<string, string>
             {
                 {
-                    "http://boschsecurity.com/claims/viewonlineswipe", "ViewOnlineSwipe"
+                    "http://boschsecurity.com/claims/viewonlineswipe", MapViewApiPolicies.ViewOnlineSwipe
                 }
             };
 
