@@ -21,10 +21,6 @@ namespace Ixdalin.MapView.Api.Controllers
     [MessageBrokerExceptionFilter]
     public class EventTypesController : ControllerBase
     {
-        /// <summary>
-        /// The provider is held as the paged interface, but Query calls it through
-        /// IEventTypesProvider.
-        /// </summary>
         private readonly ILogger<EventTypesController> _logger;
         private readonly IPagedEventTypesProvider _provider;
         private readonly IHttpContextAccessor _httpContextAccessor;
@@ -57,9 +53,8 @@ namespace Ixdalin.MapView.Api.Controllers
             }
 
             UserContext userContext = _httpContextAccessor.GetUserContext();
-            // The cast chooses the IEventTypesProvider QueryAsync overload. The cancellation token
-            // lets an aborted request stop the provider call.
-            EventTypeQueryResponse eventTypeQueryResponse = await ((IEventTypesProvider)_provider).QueryAsync(query, userContext, cancellationToken);
+            // The cancellation token lets an aborted request stop the provider call.
+            EventTypeQueryResponse eventTypeQueryResponse = await _provider.QueryAsync(query, userContext, cancellationToken);
             return Ok(eventTypeQueryResponse);
         }
     }

@@ -76,7 +76,7 @@ namespace Ixdalin.MapView.Api.Controllers
             SceneImageQueryResponse result = await _sceneImageService.QuerySceneImagesAsync(sceneImageQuery, userContext).ConfigureAwait(false);
             SceneImageInfo sceneImageInfo = result.SceneImages.FirstOrDefault();
             // The 404 body carries the requested id so the caller can see which scene had no link.
-            return sceneImageInfo == null ? (IActionResult)NotFound(id) : Ok(sceneImageInfo);
+            return sceneImageInfo == null ? NotFound(id) : Ok(sceneImageInfo);
         }
 
         /// <summary>
@@ -110,8 +110,8 @@ namespace Ixdalin.MapView.Api.Controllers
                 // The service may set the exact HTTP status, such as 404 or 422. Without one, the
                 // failure is reported as 400.
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
             // The Location header points to Get by scene id, which is the same key Get uses to
@@ -158,8 +158,8 @@ namespace Ixdalin.MapView.Api.Controllers
                 // Failures are mapped the same way as in Create: the service's status code when it
                 // gives one, otherwise 400.
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
             return Ok(operationResult.Entity);

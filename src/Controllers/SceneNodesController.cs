@@ -74,11 +74,11 @@ namespace Ixdalin.MapView.Api.Controllers
             if (!operationResult.IsSuccess)
             {
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
-            return operationResult.Entity == null ? (IActionResult)NotFound(id) : Ok(operationResult.Entity);
+            return operationResult.Entity == null ? NotFound(id) : Ok(operationResult.Entity);
         }
 
         /// <summary>
@@ -112,8 +112,8 @@ namespace Ixdalin.MapView.Api.Controllers
             if (!operationResult.IsSuccess)
             {
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
             // The Location header uses the entity's Id as returned by the service, not anything in
@@ -160,8 +160,8 @@ namespace Ixdalin.MapView.Api.Controllers
                 // The service's status code is used when it sets one, otherwise the failure
                 // becomes 400.
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
             return Ok(operationResult.Entity);
@@ -197,8 +197,8 @@ namespace Ixdalin.MapView.Api.Controllers
             if (!operationResult.IsSuccess)
             {
                 return operationResult.ErrorCode.HasValue
-                    ? (IActionResult)StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
-                    : (IActionResult)BadRequest(operationResult.ErrorMessage);
+                    ? StatusCode(operationResult.ErrorCode.Value, operationResult.ErrorMessage)
+                    : BadRequest(operationResult.ErrorMessage);
             }
 
             // On success the deleted entity is not returned, only 204.

@@ -79,7 +79,7 @@ namespace Ixdalin.MapView.Api.Controllers
 				// back to 400 with the service's message.
 				return response.ErrorCode.HasValue
 					? StatusCode(response.ErrorCode.Value, response.ErrorMessage)
-					: (IActionResult)BadRequest(response.ErrorMessage);
+					: BadRequest(response.ErrorMessage);
 			}
 
 			return Ok(response.Entity);
@@ -113,7 +113,7 @@ namespace Ixdalin.MapView.Api.Controllers
 			{
 				return response.ErrorCode.HasValue
 					? StatusCode(response.ErrorCode.Value, response.ErrorMessage)
-					: (IActionResult)BadRequest(response.ErrorMessage);
+					: BadRequest(response.ErrorMessage);
 			}
 
 			// The id comes from the service result, not the request body, because the new id is
@@ -156,7 +156,7 @@ namespace Ixdalin.MapView.Api.Controllers
 			{
 				return response.ErrorCode.HasValue
 					? StatusCode(response.ErrorCode.Value, response.ErrorMessage)
-					: (IActionResult)BadRequest(response.ErrorMessage);
+					: BadRequest(response.ErrorMessage);
 			}
 
 			return Ok(response.Entity);
@@ -189,7 +189,7 @@ namespace Ixdalin.MapView.Api.Controllers
 			{
 				return result.ErrorCode.HasValue
 					? StatusCode(result.ErrorCode.Value, result.ErrorMessage)
-					: (IActionResult)BadRequest(result.ErrorMessage);
+					: BadRequest(result.ErrorMessage);
 			}
 
 			return NoContent();
@@ -222,7 +222,7 @@ namespace Ixdalin.MapView.Api.Controllers
 			{
 				return response.ErrorCode.HasValue
 					? StatusCode(response.ErrorCode.Value, response.ErrorMessage)
-					: (IActionResult)BadRequest(response.ErrorMessage);
+					: BadRequest(response.ErrorMessage);
 			}
 
 			return NoContent();

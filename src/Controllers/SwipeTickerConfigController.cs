@@ -98,7 +98,7 @@ namespace Ixdalin.MapView.Api.Controllers
 
 			// A null from the service means the user has no saved configuration, and answers 404
 			// with the user name.
-			return result == null ? (IActionResult)NotFound(userName) : Ok(result);
+			return result == null ? NotFound(userName) : Ok(result);
 		}
 	}
 }
