@@ -83,12 +83,12 @@ namespace Ixdalin.MapView.Api.Application.Services.CommandTypes
                 // Only command types whose DomainId equals the requested one are kept. A page can
                 // therefore hold fewer items than the limit even though a next cursor is returned.
                 // If the response or its list is null, null is handed to the mapper.
-                var sharedCommands = response?.Message?.CommandTypes?.Where(x => x.DomainId == query.DomainId).ToList();
+                var commandTypes = response?.Message?.CommandTypes?.Where(x => x.DomainId == query.DomainId).ToList();
 
                 // Pass the command types to our domain models
                 return new CommandTypeQueryResponse
                 {
-                    Results = _mapper.Map<List<Ixdalin.MessageBroker.Contracts.Payloads.CommandType>, List<CommandType>>(sharedCommands),
+                    Results = _mapper.Map<List<Ixdalin.MessageBroker.Contracts.Payloads.CommandType>, List<CommandType>>(commandTypes),
                     NextCursor = response?.Message?.PagingResponse?.NextCursor,
                 };
             }

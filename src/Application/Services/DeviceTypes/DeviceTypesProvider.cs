@@ -94,12 +94,11 @@ namespace Ixdalin.MapView.Api.Application.Services.DeviceTypes
         /// </summary>
         private async Task<IReadOnlyCollection<string>> GetDomainsAsync(string domainId, UserContext userContext)
         {
-            var domains = string.IsNullOrEmpty(domainId)
+            return string.IsNullOrEmpty(domainId)
                 ? await _domainsService.GetActiveDomainsAsync(userContext)
                 : await _domainsService.IsActiveAsync(domainId, userContext)
                     ? new[] { domainId }
                     : Array.Empty<string>();
-            return domains;
         }
 
         private class DeviceTypeRequest : IDeviceTypesRequest

@@ -68,13 +68,11 @@ namespace Ixdalin.MapView.Api.Application.Services.Devices
                 // broker's paging, so a page may hold fewer than Limit items.
                 var messageBrokerDevices = result?.Message?.Devices?.Where(x => x.DomainId == query.DomainId).ToList();
 
-                var response = new DeviceQueryResponse
+                return new DeviceQueryResponse
                 {
                     Results = _mapper.Map<System.Collections.Generic.List<Ixdalin.MessageBroker.Contracts.Payloads.Device>, System.Collections.Generic.List<Ixdalin.MapView.Api.Models.Device>>(messageBrokerDevices),
                     NextCursor = result?.Message?.PagingResponse?.NextCursor
                 };
-
-                return response;
             }
             catch (Exception ex)
             {

@@ -28,9 +28,9 @@ namespace Ixdalin.MapView.Api.Application.Services.Domains
             return _domainCursorService.Decode(cursor);
         }
 
-        public string Encode(string cursor, string dominId)
+        public string Encode(string cursor, string domain)
         {
-            return _domainCursorService.Encode(cursor, dominId);
+            return _domainCursorService.Encode(cursor, domain);
         }
 
         public Task<IReadOnlyCollection<string>> GetActiveDomainsAsync(UserContext userContext)

@@ -115,13 +115,11 @@ namespace Ixdalin.MapView.Api.Application.Services.EventTypes
                 query.Cursor = null;
             }
 
-            var response = new EventTypeQueryResponse
+            return new EventTypeQueryResponse
             {
                 Results = eventTypes,
                 NextCursor = nextCursor
             };
-
-            return response;
         }
     }
 }

@@ -48,8 +48,8 @@ namespace Ixdalin.MapView.Api.Application.Services.ThreatLevels
             }
 
             // A single id is queried with no active filter; an unknown id yields null.
-            var threatLevel = await QueryThreatLevels(id, null, userContext);
-            return threatLevel.FirstOrDefault();
+            var threatLevels = await QueryThreatLevels(id, null, userContext);
+            return threatLevels.FirstOrDefault();
         }
 
         public async Task<ThreatLevelQueryResponse> GetThreatLevelsAsync(
@@ -63,12 +63,10 @@ namespace Ixdalin.MapView.Api.Application.Services.ThreatLevels
 
             // A null query throws here because it is dereferenced without a check.
             var threatLevels = await QueryThreatLevels(null, query.IsActive, userContext);
-            var response = new ThreatLevelQueryResponse
+            return new ThreatLevelQueryResponse
             {
                 Results = threatLevels.ToList()
             };
-
-            return response;
         }
 
         private async Task<IEnumerable<ThreatLevel>> QueryThreatLevels(string threatLevelId, bool? isActive, UserContext userContext)
