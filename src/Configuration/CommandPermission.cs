@@ -2,7 +2,7 @@ namespace Ixdalin.MapView.Api.Configuration
 {
     /// <summary>
     /// When you add or update values in this enum, please also adjust the conversions in
-    /// <see cref="Ixdalin.MapView.Api.MapViewApiMappingProfile"/>.
+    /// <see cref="Ixdalin.MapView.Api.Controllers.CommandsController"/>.
     /// </summary>
     internal enum CommandPermission
     {

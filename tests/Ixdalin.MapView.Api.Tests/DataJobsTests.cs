@@ -12,7 +12,7 @@ using Xunit;
 namespace Ixdalin.MapView.Api.Tests
 {
     /// <summary>
-    /// The REST jobs of issue 4, each as its users call it: through the API and the backend
+    /// The REST jobs, each as its users call it: through the API and the backend
     /// stand-in, with the answers compared with the stand-in's data.json and users.json.
     /// </summary>
     [Collection(ApiCollection.Name)]

@@ -93,7 +93,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 .ConfigureAwait(false);
             // With two response types MassTransit completes whichever task matches the reply and
             // cancels the other, so checking the error task first picks the error branch; a
-            // timeout or fault makes the await on line 86 throw instead of reaching here.
+            // timeout or fault makes the await above throw instead of reaching here.
             if (errorTask.IsCompletedSuccessfully)
             {
                 var errorResponse = await errorTask.ConfigureAwait(false);

@@ -112,7 +112,7 @@ namespace Ixdalin.MapView.Api.Application.Services.Maps
                 // A broker timeout maps to error code 408. Any other exception uses the
                 // FailureResult default code.
                 return e is RequestTimeoutException
-                    ? OperationResult<SceneInfo>.FailureResult(e.Message, 408)
+                    ? OperationResult<SceneInfo>.FailureResult(e.Message, (int)System.Net.HttpStatusCode.RequestTimeout)
                     : OperationResult<SceneInfo>.FailureResult(e.Message);
             }
         }
