@@ -20,10 +20,10 @@ namespace Ixdalin.MapView.Api.Services
     private CancellationToken _cancellationToken;
     private readonly Timer _timer;
 
-    public VersionRequestService(ILogger<VersionRequestService> logger, IPublishEndpoint publishendpoint)
+    public VersionRequestService(ILogger<VersionRequestService> logger, IPublishEndpoint publishEndpoint)
     {
       _logger = logger ?? throw new ArgumentNullException(nameof(logger));
-      _publisher = publishendpoint ?? throw new ArgumentNullException(nameof(publishendpoint));
+      _publisher = publishEndpoint ?? throw new ArgumentNullException(nameof(publishEndpoint));
       // Created disarmed; ExecuteAsync arms it for a single shot.
       _timer = new Timer(TimerCallback, null, Timeout.Infinite, Timeout.Infinite);
     }
